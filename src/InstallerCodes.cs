@@ -7,8 +7,10 @@ namespace BrilaLix.ClientInstaller
     class InstallerCodes
     {
         /// <summary>
-        /// Client setup results. 0 is success, and each failure has its own positive number from 1
-        /// to 19.
+        /// Client setup results. 0 is success, and each client step failure has its own positive
+        /// number from 1 to 19. The negative members name engine and pre-install failures: the
+        /// error dialog receives the engine installer's exit code, and pre-install results are
+        /// engine codes, so each takes the value of the EngineCodes member whose message it shows.
         /// </summary>
         internal enum ClientCodes
         {
@@ -31,7 +33,26 @@ namespace BrilaLix.ClientInstaller
             OTHER_BRILALIX_OEM_INSTALLED = 16,
             VERSION_DOWNGRADE = 17,
             MINIMUM_REQUIREMENT_NOT_MET = 18,
-            CANCEL_BTN_WHILE_UPGRADE = 19
+            CANCEL_BTN_WHILE_UPGRADE = 19,
+            DRIVER_INSTALLATION_FAILED = EngineCodes.BS_INSTALL_DRIVER_FAILED,
+            DRIVER_MODIFICATION_FAILED = EngineCodes.BS_START_DRIVER_FAILED,
+            SERVICE_INSTALLATION_FAILED = EngineCodes.BS_INSTALL_ANDROID_SERVICE_FAILED,
+            SERVICE_CREATION_FAILED = EngineCodes.BS_START_ANDROID_SERVICE_FAILED,
+            DATA_BACKUP_FAILED = EngineCodes.BS_CREATE_DATADIR_BACKUP_FAILED,
+            FOLDER_BACKUP_FAILED = EngineCodes.BS_CREATE_INSTALLDIR_BACKUP_FAILED,
+            INSUFFICIENT_DISK_SIZE = EngineCodes.BS_DISK_SPACE_FULL,
+            INSUFFICIENT_DISK_SIZE_PRE_INSTALL = EngineCodes.INSUFFICIENT_DISKSPACE,
+            OS_SERVICEPACK_NOT_SUPPORTED = EngineCodes.WINXP64_UNSUPPORTED,
+            OS_VERSION_XPSP3_NOT_SUPPORTED = EngineCodes.WINXPSP3_REQUIRED,
+            OS_VERSION_VISTASP2_NOT_SUPPORTED = EngineCodes.WINVISTASP2_REQUIRED,
+            INSUFFICIENT_PHYSICAL_MEMORY_SIZE = EngineCodes.INSUFFICIENT_PHYSICALMEMORY,
+            // Its message is the DirectX one, as DX_UNSUPPORTED says.
+            DOT_NET_4_NOT_INSTALLED = EngineCodes.DX_UNSUPPORTED,
+            REGISTRY_PERMISSION_ISSUE = EngineCodes.REGISTRY_EDITING_DISABLED,
+            DOT_NET_35_FULL_NOT_INSTALLED = EngineCodes.DOTNET35_FULLREQUIRED,
+            DOT_NET_45_NOT_INSTALLED = EngineCodes.DOTNET45_REQUIRED,
+            TEMP_FOLDER_ACCESS_DENIED = EngineCodes.TEMP_FOLDER_PERMISSION,
+            DX_CERT_ISSUE = EngineCodes.DX_UNSUPPORTED_BUT_ANOMALY_IN_VID_CONTROLLER
         }
 
         /// <summary>
@@ -102,6 +123,9 @@ namespace BrilaLix.ClientInstaller
             INSUFFICIENT_DISKSPACE = -56,
             OTHER_EXCEPTION = -57,
             DX_UNSUPPORTED_BUT_ANOMALY_IN_VID_CONTROLLER = -58,
+            RESTART_REQUIRED = -59,
+            APPS_SVC_NOT_RUNNING = -60,
+            INSTANCE_CREATION_FAILED = -61,
         }
 
         /// <summary>

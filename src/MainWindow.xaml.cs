@@ -109,7 +109,7 @@ namespace BrilaLix.ClientInstaller
         /// <param name="e"></param>
         private void MainWindow_FreshInstallDecline(object sender, EventArgs e)
         {
-            Application.Current.Shutdown((int)InstallerCodes.ClientCodes.USER_INTENDED_DECLINE_NON_SUPPORTED_UPGRADE);
+            Application.Current.Shutdown((int)InstallerCodes.ClientCodes.KEEP_CURRENT_VERSION);
         }
         /// <summary>
         /// Handler method for confirming the fresh install, cleans the current installation
@@ -264,7 +264,7 @@ namespace BrilaLix.ClientInstaller
                     customMessageWindow.ShowDialog();
                 }
                 // In silent mode the downgrade check exits with no dialog.
-                App.ExitApplication((int)InstallerCodes.ClientCodes.SAME_VERSION_ALREADY_INSTALLED);
+                App.ExitApplication((int)InstallerCodes.ClientCodes.VERSION_DOWNGRADE);
             }
             // The previous-build cleanup runs before the handlers are attached and the GUID is
             // read, so a cleaner run can reset IsUpgrade first.
@@ -426,8 +426,8 @@ namespace BrilaLix.ClientInstaller
             try
             {
                 Process.Start(BrilalixThreeUrl);
-                Logger.Info("Exiting with error code " +(int)InstallerCodes.ClientCodes.NON_SUPPORTING_CLIENT); 
-                App.ExitApplication((int)InstallerCodes.ClientCodes.NON_SUPPORTING_CLIENT);
+                Logger.Info("Exiting with error code " +(int)InstallerCodes.ClientCodes.MINIMUM_REQUIREMENT_NOT_MET); 
+                App.ExitApplication((int)InstallerCodes.ClientCodes.MINIMUM_REQUIREMENT_NOT_MET);
             }
             catch(Exception ex)
             {
@@ -459,8 +459,8 @@ namespace BrilaLix.ClientInstaller
         private void mUrlLink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             Process.Start(new ProcessStartInfo(e.Uri.OriginalString));
-            // Opening the help link also ends the installer with the NON_SUPPORTING_ENGINE code.
-            Environment.Exit((int)InstallerCodes.ClientCodes.NON_SUPPORTING_ENGINE);
+            // Opening the help link also ends the installer with the UPGRADE_NOT_SUPPORTED code.
+            Environment.Exit((int)InstallerCodes.ClientCodes.UPGRADE_NOT_SUPPORTED);
         }
         /// <summary>
         /// Handle the drag method and move the application accordingly
@@ -946,8 +946,8 @@ namespace BrilaLix.ClientInstaller
             string UrlString = string.Empty;
             switch (mInstallFailCode)
             {
-                case (int)InstallerCodes.ClientCodes.REGISTRY_BACKUP_FAILED:
-                case (int)InstallerCodes.ClientCodes.REGISTRY_CREATION_FAILED:
+                case (int)InstallerCodes.ClientCodes.CLIENT_REGISTRY_BACKUP_FAILED:
+                case (int)InstallerCodes.ClientCodes.CLIENT_REGISTRY_CREATION_FAILED:
                     mContent = LocaleStrings.GetLocalizedString("REGISTRY_CREATION_FAILED");
                     break;
                 case (int)InstallerCodes.ClientCodes.DRIVER_INSTALLATION_FAILED:

@@ -200,7 +200,7 @@ namespace BrilaLix.ClientInstaller
                 {
                     File.Delete(tempZipFile);
                 }
-                RunCommand.RunCmd(true, hdZip, "-r archive.zip *");
+                RunCommand.RunCmd(hdZip, "-r archive.zip *", true);
 
                 if (File.Exists(zipPath))
                 {
