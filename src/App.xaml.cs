@@ -409,7 +409,7 @@ namespace BrilaLix.ClientInstaller
             {
                 ClientEngineInstallUtils.SendInstallerStats("install", "fail", ClientStrings.EmulatorInstallUri,
                                 sMD5, sGuid, "", ClientEngineInstallUtils.ConvertEnumToString(InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED),
-                                false, "", mClientInstallerProperties.CloudHost, "");
+                                false, "", "", mClientInstallerProperties.CloudHost);
             }
             ReportInstallFailure.ReportFailure(InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED.ToString(), mClientInstallerProperties);
             ShowCustomMessage(e.Exception.ToString());

@@ -2,8 +2,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
 
-using BrilaLix.hyperDroid.Common;
-using BrilaLix.hyperDroid.CommonUI;
 using BrilaLix.hyperDroid.ClientCommon;
 
 namespace BrilaLix.ClientInstaller

@@ -370,8 +370,8 @@ namespace BrilaLix.ClientInstaller
                         "",
                         true,
                         "",
-                        mClientInstallerProperties.CloudHost,
-                        "");
+                        "",
+                        mClientInstallerProperties.CloudHost);
             }
 
             // OTA and silent runs start the install with no click. Because sender and e are null,
