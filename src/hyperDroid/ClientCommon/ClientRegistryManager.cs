@@ -5,8 +5,10 @@ namespace BrilaLix.hyperDroid.ClientCommon
 {
     /// <summary>
     /// The client's key, HKLM ClientStrings.BgpKeyPath. Each value is named after its property,
-    /// as App and MainWindow read them straight from the registry. The key stays open; ReInit
-    /// opens it again after another program (the cleaner, a restore) replaced it.
+    /// as App and MainWindow read them straight from the registry. Each value is read and written
+    /// through a handle of its own, so that it sees the key as it is now, also after the cleaner
+    /// or a restore replaced it; mBGPKey is the handle whose access list the installer widens, and
+    /// ReInit opens it again.
     /// </summary>
     public class ClientRegistryManager
     {
@@ -52,7 +54,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
         /// </summary>
         public void CreateClientUrlRegistryKey()
         {
-            mBGPKey.CreateSubKey("Url").Close();
+            Registry.LocalMachine.CreateSubKey(ClientStrings.BgpKeyPath + @"\Url").Close();
         }
 
         public string CefDataPath { get => GetString("CefDataPath"); set => SetString("CefDataPath", value); }
@@ -76,28 +78,44 @@ namespace BrilaLix.hyperDroid.ClientCommon
         public bool IsClientUpgraded { get => GetInt("IsClientUpgraded") != 0; set => SetInt("IsClientUpgraded", value ? 1 : 0); }
         public bool FeatureFileUpdateNeeded { get => GetInt("FeatureFileUpdateNeeded") != 0; set => SetInt("FeatureFileUpdateNeeded", value ? 1 : 0); }
 
-        private string GetString(string name)
+        private static object GetValue(string name, object defaultValue)
         {
-            return mBGPKey.GetValue(name, "") as string ?? "";
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ClientStrings.BgpKeyPath))
+            {
+                return key == null ? defaultValue : key.GetValue(name, defaultValue);
+            }
         }
 
-        private void SetString(string name, string value)
+        private static void SetValue(string name, object value, RegistryValueKind kind)
         {
-            mBGPKey.SetValue(name, value ?? "");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ClientStrings.BgpKeyPath))
+            {
+                key.SetValue(name, value, kind);
+            }
         }
 
-        private int GetInt(string name)
+        private static string GetString(string name)
         {
-            object value = mBGPKey.GetValue(name, 0);
+            return GetValue(name, "") as string ?? "";
+        }
+
+        private static void SetString(string name, string value)
+        {
+            SetValue(name, value ?? "", RegistryValueKind.String);
+        }
+
+        private static int GetInt(string name)
+        {
+            object value = GetValue(name, 0);
             return value is int ? (int)value : 0;
         }
 
         /// <summary>
         /// Flags are stored as DWORDs, 1 for set.
         /// </summary>
-        private void SetInt(string name, int value)
+        private static void SetInt(string name, int value)
         {
-            mBGPKey.SetValue(name, value, RegistryValueKind.DWord);
+            SetValue(name, value, RegistryValueKind.DWord);
         }
     }
 }

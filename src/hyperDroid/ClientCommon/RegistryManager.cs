@@ -6,14 +6,13 @@ using Microsoft.Win32;
 namespace BrilaLix.hyperDroid.ClientCommon
 {
     /// <summary>
-    /// The engine's key under HKLM. The key stays open between calls; ReInit opens it again, so
-    /// what the engine installer wrote meanwhile is read instead of the state held open before.
+    /// The engine's key under HKLM. No handle is kept between calls: each value is read from the
+    /// key as it is now, so what the engine installer wrote meanwhile is seen.
     /// </summary>
     public class RegistryManager
     {
         private static readonly object sLock = new object();
         private static RegistryManager sInstance;
-        private RegistryKey mBaseKey;
 
         public static RegistryManager Instance
         {
@@ -35,26 +34,21 @@ namespace BrilaLix.hyperDroid.ClientCommon
         public string BaseKeyPath { get; private set; }
 
         /// <summary>
-        /// Opens baseKeyPath, or this build's engine key when it is null.
+        /// Points the manager at baseKeyPath, or at this build's engine key when it is null.
         /// </summary>
         public void ReInit(string baseKeyPath)
         {
             BaseKeyPath = baseKeyPath ?? Strings.RegistryBaseKey + Strings.GetOemTag();
-            if (mBaseKey != null)
-            {
-                mBaseKey.Close();
-            }
-            mBaseKey = Registry.LocalMachine.CreateSubKey(BaseKeyPath);
         }
 
         public string Host
         {
-            get { return (string)mBaseKey.GetValue("Host", Strings.CloudHost); }
+            get { return (string)GetValue("Host", Strings.CloudHost); }
         }
 
         public string Host2
         {
-            get { return (string)mBaseKey.GetValue("Host2", Strings.CloudHost2); }
+            get { return (string)GetValue("Host2", Strings.CloudHost2); }
         }
 
         /// <summary>
@@ -64,7 +58,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
         {
             get
             {
-                using (RegistryKey configKey = mBaseKey.OpenSubKey("Config"))
+                using (RegistryKey configKey = Registry.LocalMachine.OpenSubKey(BaseKeyPath + @"\Config"))
                 {
                     string[] defaultVmList = new string[] { "Android" };
                     return configKey == null ? defaultVmList : (string[])configKey.GetValue("VmList", defaultVmList);
@@ -74,14 +68,30 @@ namespace BrilaLix.hyperDroid.ClientCommon
 
         public string InstallID
         {
-            get { return (string)mBaseKey.GetValue("InstallID", ""); }
-            set { mBaseKey.SetValue("InstallID", value ?? ""); }
+            get { return (string)GetValue("InstallID", ""); }
+            set { SetValue("InstallID", value ?? ""); }
         }
 
         public string ProposedGUID
         {
-            get { return (string)mBaseKey.GetValue("ProposedGUID", ""); }
-            set { mBaseKey.SetValue("ProposedGUID", value ?? ""); }
+            get { return (string)GetValue("ProposedGUID", ""); }
+            set { SetValue("ProposedGUID", value ?? ""); }
+        }
+
+        private object GetValue(string name, object defaultValue)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(BaseKeyPath))
+            {
+                return key == null ? defaultValue : key.GetValue(name, defaultValue);
+            }
+        }
+
+        private void SetValue(string name, object value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(BaseKeyPath))
+            {
+                key.SetValue(name, value);
+            }
         }
 
         /// <summary>
