@@ -351,23 +351,18 @@ namespace BrilaLix.ClientInstaller.Common
         }
 
         /// <summary>
-        /// Ends the product's running processes (their names start with the product's name), so
-        /// their files can be replaced. This installer is left alone.
+        /// Ends the running client, so that its files can be replaced. The engine's processes are
+        /// HD-Quit's part.
         /// </summary>
         public static void QuitBrilaLixBeforeInstall()
         {
-            int currentProcessId = Process.GetCurrentProcess().Id;
-            foreach (Process process in Process.GetProcesses())
+            foreach (Process process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(CLIENT_EXE_NAME)))
             {
                 try
                 {
-                    if (process.Id != currentProcessId &&
-                        process.ProcessName.StartsWith(PRODUCT_NAME, StringComparison.OrdinalIgnoreCase))
-                    {
-                        Logger.Info("Killing {0}", process.ProcessName);
-                        process.Kill();
-                        process.WaitForExit(5000);
-                    }
+                    Logger.Info("Killing {0}", process.ProcessName);
+                    process.Kill();
+                    process.WaitForExit(5000);
                 }
                 catch (Exception ex)
                 {
