@@ -12,6 +12,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
     public static class Logger
     {
         private static readonly object sLock = new object();
+        private static readonly int sProcessId = Process.GetCurrentProcess().Id;
         private static string sLogFilePath;
         private static string sProcessName = "";
         private static bool sIsConsoleEcho;
@@ -65,7 +66,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
             }
             string line = string.Format("{0} {1} {2} {3}: {4}",
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture),
-                sProcessName, Process.GetCurrentProcess().Id, level, message);
+                sProcessName, sProcessId, level, message);
             lock (sLock)
             {
                 try
