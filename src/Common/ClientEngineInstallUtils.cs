@@ -48,10 +48,7 @@ namespace BrilaLix.ClientInstaller.Common
 
         public static object GetBrilaLixRegistryHKCUValue(string name, object defaultValue)
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Strings.RegistryBaseKey))
-            {
-                return key == null ? defaultValue : key.GetValue(name, defaultValue);
-            }
+            return Utils.GetRegistryValue(Registry.CurrentUser, Strings.RegistryBaseKey, name, defaultValue);
         }
 
         /// <summary>
@@ -326,12 +323,9 @@ namespace BrilaLix.ClientInstaller.Common
         {
             try
             {
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ClientStrings.BgpKeyPath))
-                {
-                    string installedVersion = key == null ? "" : (string)key.GetValue("ClientVersion", "");
-                    return !string.IsNullOrEmpty(installedVersion) &&
-                        new Version(installedVersion) >= new Version(Strings.CurrentVersion);
-                }
+                string installedVersion = (string)Utils.GetRegistryValue(Registry.LocalMachine, ClientStrings.BgpKeyPath, "ClientVersion", "");
+                return !string.IsNullOrEmpty(installedVersion) &&
+                    new Version(installedVersion) >= new Version(Strings.CurrentVersion);
             }
             catch (Exception ex)
             {
@@ -486,10 +480,7 @@ namespace BrilaLix.ClientInstaller.Common
         {
             try
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Strings.RegistryBaseKey + Strings.GetOemTag()))
-                {
-                    key.SetValue("Partner", "bgp");
-                }
+                Utils.SetRegistryValue(Registry.LocalMachine, RegistryManager.Instance.BaseKeyPath, "Partner", "bgp", RegistryValueKind.String);
             }
             catch (Exception ex)
             {
@@ -502,10 +493,7 @@ namespace BrilaLix.ClientInstaller.Common
         /// </summary>
         public static string GetEngineVersion()
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Strings.RegistryBaseKey + Strings.GetOemTag()))
-            {
-                return key == null ? "" : (string)key.GetValue("Version", "");
-            }
+            return (string)Utils.GetRegistryValue(Registry.LocalMachine, RegistryManager.Instance.BaseKeyPath, "Version", "");
         }
 
         /// <summary>

@@ -78,35 +78,19 @@ namespace BrilaLix.hyperDroid.ClientCommon
         public bool IsClientUpgraded { get => GetInt("IsClientUpgraded") != 0; set => SetInt("IsClientUpgraded", value ? 1 : 0); }
         public bool FeatureFileUpdateNeeded { get => GetInt("FeatureFileUpdateNeeded") != 0; set => SetInt("FeatureFileUpdateNeeded", value ? 1 : 0); }
 
-        private static object GetValue(string name, object defaultValue)
-        {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ClientStrings.BgpKeyPath))
-            {
-                return key == null ? defaultValue : key.GetValue(name, defaultValue);
-            }
-        }
-
-        private static void SetValue(string name, object value, RegistryValueKind kind)
-        {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ClientStrings.BgpKeyPath))
-            {
-                key.SetValue(name, value, kind);
-            }
-        }
-
         private static string GetString(string name)
         {
-            return GetValue(name, "") as string ?? "";
+            return Utils.GetRegistryValue(Registry.LocalMachine, ClientStrings.BgpKeyPath, name, "") as string ?? "";
         }
 
         private static void SetString(string name, string value)
         {
-            SetValue(name, value ?? "", RegistryValueKind.String);
+            Utils.SetRegistryValue(Registry.LocalMachine, ClientStrings.BgpKeyPath, name, value ?? "", RegistryValueKind.String);
         }
 
         private static int GetInt(string name)
         {
-            object value = GetValue(name, 0);
+            object value = Utils.GetRegistryValue(Registry.LocalMachine, ClientStrings.BgpKeyPath, name, 0);
             return value is int ? (int)value : 0;
         }
 
@@ -115,7 +99,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
         /// </summary>
         private static void SetInt(string name, int value)
         {
-            SetValue(name, value, RegistryValueKind.DWord);
+            Utils.SetRegistryValue(Registry.LocalMachine, ClientStrings.BgpKeyPath, name, value, RegistryValueKind.DWord);
         }
     }
 }

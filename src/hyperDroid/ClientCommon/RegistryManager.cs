@@ -80,18 +80,12 @@ namespace BrilaLix.hyperDroid.ClientCommon
 
         private object GetValue(string name, object defaultValue)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(BaseKeyPath))
-            {
-                return key == null ? defaultValue : key.GetValue(name, defaultValue);
-            }
+            return Utils.GetRegistryValue(Registry.LocalMachine, BaseKeyPath, name, defaultValue);
         }
 
-        private void SetValue(string name, object value)
+        private void SetValue(string name, string value)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(BaseKeyPath))
-            {
-                key.SetValue(name, value);
-            }
+            Utils.SetRegistryValue(Registry.LocalMachine, BaseKeyPath, name, value, RegistryValueKind.String);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
         /// </summary>
         public static void GetGuidAndMakeBackup(out string guid, out bool useExisting)
         {
-            string engineKeyPath = Strings.RegistryBaseKey + Strings.GetOemTag();
+            string engineKeyPath = RegistryManager.Instance.BaseKeyPath;
             string storedGuid = ReadGuid(Registry.LocalMachine, ClientStrings.BgpKeyPath, "UserGuid")
                 ?? ReadGuid(Registry.LocalMachine, engineKeyPath, "InstallID")
                 ?? ReadGuid(Registry.CurrentUser, Strings.RegistryBaseKey, BACKUP_VALUE_NAME);
@@ -47,12 +47,9 @@ namespace BrilaLix.hyperDroid.ClientCommon
         /// </summary>
         private static string ReadGuid(RegistryKey hive, string keyPath, string name)
         {
-            using (RegistryKey key = hive.OpenSubKey(keyPath))
-            {
-                Guid parsed;
-                string value = key == null ? null : key.GetValue(name) as string;
-                return Guid.TryParse(value, out parsed) ? value : null;
-            }
+            Guid parsed;
+            string value = Utils.GetRegistryValue(hive, keyPath, name, null) as string;
+            return Guid.TryParse(value, out parsed) ? value : null;
         }
     }
 }

@@ -15,15 +15,35 @@ namespace BrilaLix.hyperDroid.ClientCommon
         {
             get
             {
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Strings.RegistryBaseKey + Strings.GetOemTag()))
+                string installDir = GetRegistryValue(Registry.LocalMachine, RegistryManager.Instance.BaseKeyPath, "InstallDir", null) as string;
+                if (string.IsNullOrEmpty(installDir))
                 {
-                    string installDir = key == null ? null : key.GetValue("InstallDir") as string;
-                    if (string.IsNullOrEmpty(installDir))
-                    {
-                        throw new InvalidOperationException("The engine's InstallDir is not registered");
-                    }
-                    return installDir;
+                    throw new InvalidOperationException("The engine's InstallDir is not registered");
                 }
+                return installDir;
+            }
+        }
+
+        /// <summary>
+        /// A value of keyPath under hive; defaultValue when the key or the value is missing. The
+        /// key is opened for this read only, so it is read as it is now.
+        /// </summary>
+        internal static object GetRegistryValue(RegistryKey hive, string keyPath, string name, object defaultValue)
+        {
+            using (RegistryKey key = hive.OpenSubKey(keyPath))
+            {
+                return key == null ? defaultValue : key.GetValue(name, defaultValue);
+            }
+        }
+
+        /// <summary>
+        /// Writes a value of keyPath under hive, creating the key; the key is closed again at once.
+        /// </summary>
+        internal static void SetRegistryValue(RegistryKey hive, string keyPath, string name, object value, RegistryValueKind kind)
+        {
+            using (RegistryKey key = hive.CreateSubKey(keyPath))
+            {
+                key.SetValue(name, value, kind);
             }
         }
 
