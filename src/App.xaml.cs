@@ -443,7 +443,7 @@ namespace BrilaLix.ClientInstaller
 
         static void Application_Exit(object sender, ExitEventArgs e)
         {
-            ExitApplication();
+            ExitApplication(e.ApplicationExitCode);
         }
 
         private static void CheckIfAlreadyRunning()

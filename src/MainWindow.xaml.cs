@@ -844,6 +844,12 @@ namespace BrilaLix.ClientInstaller
             mInstallProgressUserControl.Visibility = Visibility.Hidden;
             mInstallFinishUserControl.Visibility = Visibility.Visible;
             mInstallFinishUserControl.mLaunchBSCheckBox.CheckBoxText = LocaleStrings.GetLocalizedString("AUTO_START_ON_FINISH");
+            // The window is hidden in silent mode, so nobody can click finish: take its silent
+            // branch here, as MainWindow_Loaded starts a silent install with no click.
+            if (mClientInstallerProperties.IsRunInSilentMode)
+            {
+                MLaunchBrilaLix_Click(null, null);
+            }
         }
 
         private void HandleRollBack_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -1094,13 +1100,11 @@ namespace BrilaLix.ClientInstaller
         
         private void CleanAndRestartInstallationConfirmationAcceptedHandler(object sender, EventArgs e)
         {
-            int returnCode = 0;
+            int returnCode = RunCleaner();
             CustomMessageWindow customMessageWindow = new CustomMessageWindow();
             customMessageWindow.AddButton(ButtonColors.Blue, "OK_TEXT", null);
             customMessageWindow.mTitleText.Text = LocaleStrings.GetLocalizedString("INSTALLATION_ERROR_TEXT");
             customMessageWindow.Owner = this;
-            // returnCode is always 0 here, so only the success text is shown before the process
-            // exits with code 0.
             if (returnCode == 0)
             {
                 customMessageWindow.mBodyTextBlock.Text = LocaleStrings.GetLocalizedString("ROLLBACK_CLEANER_SUCCESS");
