@@ -347,7 +347,11 @@ namespace BrilaLix.ClientInstaller
                     if (!string.IsNullOrEmpty(existingVersion))
                     {
                         Logger.Info("Previous Client version is " + existingVersion);
-                        mClientInstallerProperties.OldBSVersion = existingVersion;
+                        // The crash handlers run this before OnStartup may have created the properties.
+                        if (mClientInstallerProperties != null)
+                        {
+                            mClientInstallerProperties.OldBSVersion = existingVersion;
+                        }
 
                         Version prevClientClientVersion = new Version(existingVersion);
 
@@ -403,13 +407,13 @@ namespace BrilaLix.ClientInstaller
             {
                 ClientEngineInstallUtils.SendInstallerStats("update", "fail", ClientStrings.EmulatorInstallUri,
                                                     sMD5, sGuid, "", ClientEngineInstallUtils.ConvertEnumToString(InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED),
-                                                    false, sPreviousClientVersion, "", mClientInstallerProperties.CloudHost);
+                                                    false, sPreviousClientVersion, "", mClientInstallerProperties?.CloudHost);
             }
             else
             {
                 ClientEngineInstallUtils.SendInstallerStats("install", "fail", ClientStrings.EmulatorInstallUri,
                                 sMD5, sGuid, "", ClientEngineInstallUtils.ConvertEnumToString(InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED),
-                                false, "", "", mClientInstallerProperties.CloudHost);
+                                false, "", "", mClientInstallerProperties?.CloudHost);
             }
             ReportInstallFailure.ReportFailure(InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED.ToString(), mClientInstallerProperties);
             ShowCustomMessage(e.Exception.ToString());
@@ -428,13 +432,13 @@ namespace BrilaLix.ClientInstaller
             {
                 ClientEngineInstallUtils.SendInstallerStats("update", "fail", ClientStrings.EmulatorInstallUri,
                                             sMD5, sGuid, "", ClientEngineInstallUtils.ConvertEnumToString(InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED),
-                                            false, sPreviousClientVersion, "", mClientInstallerProperties.CloudHost);
+                                            false, sPreviousClientVersion, "", mClientInstallerProperties?.CloudHost);
             }
             else
             {
                 ClientEngineInstallUtils.SendInstallerStats("install", "fail", ClientStrings.EmulatorInstallUri,
                                             sMD5, sGuid, "", ClientEngineInstallUtils.ConvertEnumToString(InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED),
-                                            false, "", "", mClientInstallerProperties.CloudHost);
+                                            false, "", "", mClientInstallerProperties?.CloudHost);
             }
             ReportInstallFailure.ReportFailure(InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED.ToString(), mClientInstallerProperties);
             ShowCustomMessage(e.ExceptionObject.ToString());
@@ -498,7 +502,9 @@ namespace BrilaLix.ClientInstaller
         /// </summary>
         internal static void ShowCustomMessage(string message)
         {
-            if (!opt.s)
+            // Before OnStartup parses the arguments, opt is null and the message is shown as in a
+            // normal run.
+            if (opt == null || !opt.s)
             {
                 System.Windows.MessageBox.Show(message);
             }

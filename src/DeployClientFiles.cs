@@ -77,9 +77,8 @@ namespace BrilaLix.ClientInstaller
                             Directory.Exists(presentWallpaperImagePath))
                         {
                             string destPath = Path.Combine(presentWallpaperImagePath, "backgroundImage");
-                            // File.Copy without overwrite throws if backgroundImage already exists
-                            // in the new client. The catch below absorbs that.
-                            File.Copy(wallpaperImagePath, destPath);
+                            // The user's wallpaper replaces the one the new client package brings.
+                            File.Copy(wallpaperImagePath, destPath, true);
                         }
                         ClientEngineInstallUtils.MoveDirectory(promoDirPath, presentPromoDirPath);
                     }

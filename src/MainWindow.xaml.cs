@@ -158,15 +158,17 @@ namespace BrilaLix.ClientInstaller
         /// <returns></returns>
         private int RunCleaner()
         {
-            Process process = new Process();
-            process.StartInfo.FileName = "BSTCleaner.exe";
-            process.StartInfo.Arguments = "-s";
-            process.StartInfo.UseShellExecute = false;
-            process.StartInfo.CreateNoWindow = true;
-            Logger.Info("Running process : " + process.StartInfo.FileName + " with args : " + process.StartInfo.Arguments);
-            process.Start();
-            process.WaitForExit();
-            return process.ExitCode;
+            using (Process process = new Process())
+            {
+                process.StartInfo.FileName = "BSTCleaner.exe";
+                process.StartInfo.Arguments = "-s";
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                Logger.Info("Running process : " + process.StartInfo.FileName + " with args : " + process.StartInfo.Arguments);
+                process.Start();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
         }
         /// <summary>
         /// Handles user declining to upgrade BrilaLix, exiting installation
@@ -404,6 +406,11 @@ namespace BrilaLix.ClientInstaller
                 customMessageWindow.Owner = this;
                 customMessageWindow.ShowDialog();
             }
+            else
+            {
+                // The window is hidden in silent mode, so nothing else would end the installer.
+                App.ExitApplication((int)InstallerCodes.ClientCodes.MINIMUM_REQUIREMENT_NOT_MET);
+            }
         }
         
         /// <summary>
@@ -453,6 +460,12 @@ namespace BrilaLix.ClientInstaller
                 customMessageWindow.CloseButtonHandle((obj, args) => { ApplicationShutdown(); });
                 customMessageWindow.Owner = this;
                 customMessageWindow.ShowDialog();
+            }
+            else
+            {
+                // Nobody can choose a fresh install in silent mode, so the unsupported upgrade
+                // stops here.
+                App.ExitApplication((int)InstallerCodes.ClientCodes.UPGRADE_NOT_SUPPORTED);
             }
         }
 
@@ -823,11 +836,13 @@ namespace BrilaLix.ClientInstaller
         {
             StopProgressAnimationTimers();
             mDontShowClosePopUp = true;
-            // When DoWork throws, e.Error is set, and e.Result then throws when read, so the cast
-            // to int only works on the non-zero-result path.
-            if (e.Error != null || (int)e.Result != 0)
+            // When DoWork throws, e.Error is set and e.Result throws when read, so the failure is
+            // rolled back as an unhandled exception, which undoes every step.
+            int installResult = e.Error != null ?
+                (int)InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED : (int)e.Result;
+            if (installResult != 0)
             {
-                Logger.Info("Rolling back");
+                Logger.Info("Rolling back, error: {0}", e.Error);
                 // This animates the bar to 75 to show that rollback has started; no further
                 // progress is reported after this point.
                 this.AnimateProgressJump(75);
@@ -836,7 +851,7 @@ namespace BrilaLix.ClientInstaller
                 BackgroundWorker backgroundWorker = new BackgroundWorker();
                 backgroundWorker.DoWork += HandleRollBack_DoWork;
                 backgroundWorker.RunWorkerCompleted += HandleRollBack_RunWorkerCompleted;
-                backgroundWorker.RunWorkerAsync((int)e.Result);
+                backgroundWorker.RunWorkerAsync(installResult);
                 return;
             }
 

@@ -87,7 +87,7 @@ namespace BrilaLix.ClientInstaller.Common
             {
                 // Probes the resource first, so a missing asset gives null to the caller instead
                 // of an exception.
-                System.Windows.Application.GetResourceStream(imageUri);
+                System.Windows.Application.GetResourceStream(imageUri)?.Stream.Dispose();
             }
             catch
             {
@@ -120,6 +120,7 @@ namespace BrilaLix.ClientInstaller.Common
                 string normalImageNam = GetNormalImageName(imageName);
                 BitmapImage NormalImage = dictAssets[normalImageNam];
                 dictAssets.Add(imageName, NormalImage);
+                Source = NormalImage;
             }
         }
 

@@ -45,6 +45,7 @@ namespace BrilaLix.ClientInstaller.PreInstallChecks
             // the successor.
             int install = (int)dotNetOldSubKey.GetValue("Install", 0);
             int sp = (int)dotNetOldSubKey.GetValue("SP", 0);
+            dotNetOldSubKey.Close();
             // check if the dot net install key value is set 1 and that the service pack is greater than 0
             if (install != 1 || sp == 0)
             {
@@ -69,6 +70,7 @@ namespace BrilaLix.ClientInstaller.PreInstallChecks
             }
             int install = (int)dotNet45SubKey.GetValue("Install", 0);
             string versionvalue = (string)dotNet45SubKey.GetValue("Version");
+            dotNet45SubKey.Close();
             // Example: "4.5.51209" gives Major 4 and Minor 5 and passes, while "4.0.30319" has
             // Minor 0 and falls through.
             Version version = new Version(versionvalue);
@@ -98,6 +100,7 @@ namespace BrilaLix.ClientInstaller.PreInstallChecks
                 return mSuccessor != null ? mSuccessor.CheckDotnetSetup(dotnetNDPKey) : false;
             }
             int install = (int)dotNet45SubKey.GetValue("Install");
+            dotNet45SubKey.Close();
             // check if the dot net install key value is set 1
             if (install != 1)
             {

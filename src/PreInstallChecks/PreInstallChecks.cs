@@ -172,6 +172,7 @@ namespace BrilaLix.ClientInstaller.PreInstallChecks
                 // Only UnauthorizedAccessException counts as missing permission; any other I/O
                 // error escapes to the caller.
                 File.Create(tempFile).Close();
+                File.Delete(tempFile);
             }
             catch (UnauthorizedAccessException ex)
             {

@@ -56,10 +56,6 @@ namespace ClientInstaller.Tests
             Directory.SetCurrentDirectory(mPreviousDir);
             RemoveKeys();
             Directory.Delete(mWorkDir, true);
-            foreach (string tempFile in Directory.GetFiles(Path.GetTempPath(), Strings.TempFileCheckName + "_*"))
-            {
-                File.Delete(tempFile);
-            }
         }
 
         private static void RemoveKeys()
