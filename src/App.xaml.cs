@@ -64,7 +64,7 @@ namespace BrilaLix.ClientInstaller
                 {
                     Logger.Error("Error while fetching engine registry... Err : " + e.ToString());
                     ShowCustomMessage("BrilaLix(with a different OEM) is already installed on this machine. Kindly remove it first.");
-                    ExitApplication(16);
+                    ExitApplication((int)InstallerCodes.ClientCodes.OTHER_BRILALIX_OEM_INSTALLED);
                 }
             }
 
@@ -192,7 +192,7 @@ namespace BrilaLix.ClientInstaller
 
         private static bool CheckUpgradeFromBcgpTW()
         {
-            if ("bgp".Equals("dmm"))
+            if (Strings.OEM.Equals("dmm"))
             {
                 return false;
             }
@@ -355,11 +355,10 @@ namespace BrilaLix.ClientInstaller
 
                         Version prevClientClientVersion = new Version(existingVersion);
 
-                        string currentClientInstallerVersion = "4.1.14.1460";
-                        Logger.Info("Current Client version is " + currentClientInstallerVersion);
+                        Logger.Info("Current Client version is " + Strings.CurrentVersion);
 
-                        Version currentClientInstallerVersion1 = new Version(currentClientInstallerVersion);
-                        if (currentClientInstallerVersion1 > prevClientClientVersion)
+                        Version currentClientInstallerVersion = new Version(Strings.CurrentVersion);
+                        if (currentClientInstallerVersion > prevClientClientVersion)
                             return true;
                     }
                 }
@@ -419,7 +418,7 @@ namespace BrilaLix.ClientInstaller
             ShowCustomMessage(e.Exception.ToString());
             // Each fatal path uses its own exit code: 11 thread exception, 12 unhandled exception,
             // 15 already running, 16 engine location unreadable.
-            ExitApplication(11);
+            ExitApplication((int)InstallerCodes.ClientCodes.APPLICATION_THREAD_EXCEPTION_FAILED);
         }
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
@@ -442,7 +441,7 @@ namespace BrilaLix.ClientInstaller
             }
             ReportInstallFailure.ReportFailure(InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED.ToString(), mClientInstallerProperties);
             ShowCustomMessage(e.ExceptionObject.ToString());
-            ExitApplication(12);
+            ExitApplication((int)InstallerCodes.ClientCodes.UNHANDLED_EXCEPTION_FAILED);
         }
 
         static void Application_Exit(object sender, ExitEventArgs e)
@@ -455,7 +454,7 @@ namespace BrilaLix.ClientInstaller
             if (Utils.IsAlreadyRunning(ClientStrings.BgpClientInstallerName, out sBrilaLixClientInstallerLock))
             {
                 ShowCustomMessage("Installer process is already running on this machine.");
-                ExitApplication(15);
+                ExitApplication((int)InstallerCodes.ClientCodes.CLIENT_INSTALLER_PROCESS_ALREADY_RUNNING);
             }
         }
 

@@ -25,9 +25,9 @@ namespace BrilaLix.ClientInstaller
                 Logger.Info("ExtractClientFiles failed");
                 Logger.Error(extractClientResult.StdErr);
                 Logger.Error(extractClientResult.StdOut);
-                return 4;
+                return (int)InstallerCodes.ClientCodes.CLIENT_EXTRACT_FAILED;
             }
-            return 0;
+            return (int)InstallerCodes.ClientCodes.SUCCESS;
         }
 
         internal int DeployFiles(ClientInstallerProperties clientInstallerProperties, string clientExtractedFilesDir)
@@ -49,13 +49,13 @@ namespace BrilaLix.ClientInstaller
                 Logger.Info("Client Dir exists");
                 if (!ClientEngineInstallUtils.MoveDirectory(cliendDeployDir, cliendDeployDir + ".old"))
                 {
-                    return 5;
+                    return (int)InstallerCodes.ClientCodes.CLIENT_BACKUP_FAILED;
                 }
                 
             }
             if (!ClientEngineInstallUtils.MoveDirectory(clientExtractedDir, cliendDeployDir))
             {
-                return 6;
+                return (int)InstallerCodes.ClientCodes.DEPLOY_PF_FAILED;
             }
             // Wallpaper and promo are restored only after the new client is in place, because both
             // target its folders. Any failure here is logged, and deployment goes on.
@@ -91,7 +91,7 @@ namespace BrilaLix.ClientInstaller
             if (!ClientEngineInstallUtils.MoveDirectory(localeExtractedDir, localeDeployDir))
             {
                 Logger.Error("Locales deploy failed");
-                return 6;
+                return (int)InstallerCodes.ClientCodes.DEPLOY_PF_FAILED;
             }
             // A CEF backup is made only when the package carries CefData. Otherwise the existing
             // CEF data stays as it is.
@@ -101,12 +101,12 @@ namespace BrilaLix.ClientInstaller
                 Logger.Info("creating cef dir backup");
                 if (!ClientEngineInstallUtils.MoveDirectory(cefDeployDir, cefDeployDir + ".old"))
                 {
-                    return 7;
+                    return (int)InstallerCodes.ClientCodes.CEFDATA_BACKUP_FAILED;
                 }
             }
             if (Directory.Exists(cefExtractedDir) && !ClientEngineInstallUtils.MoveDirectory(cefExtractedDir, cefDeployDir))
             {
-                return 8;
+                return (int)InstallerCodes.ClientCodes.DEPLOY_CEFDATA_FAILED;
             }
 
             // CEF permissions are set only on a fresh install. The client folder gets them on
@@ -118,7 +118,7 @@ namespace BrilaLix.ClientInstaller
             }
             ClientEngineInstallUtils.ModifyDirectoryPermissionsForEveryone(
                  clientInstallerProperties.ClientInstallDir);
-            return 0;
+            return (int)InstallerCodes.ClientCodes.SUCCESS;
         }
     }
 }

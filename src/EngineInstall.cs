@@ -24,9 +24,9 @@ namespace BrilaLix.ClientInstaller
                 Logger.Error("Extract Engine Failed");
                 Logger.Error(extractEngineResult.StdErr);
                 Logger.Error(extractEngineResult.StdOut);
-                return 9;
+                return (int)InstallerCodes.ClientCodes.ENGINE_EXTRACT_FAILED;
             }
-            return 0;
+            return (int)InstallerCodes.ClientCodes.SUCCESS;
         }
 
         internal int RunEngineInstaller(ClientInstallerProperties clientInstallerProperties,
@@ -54,9 +54,9 @@ namespace BrilaLix.ClientInstaller
                 // The tool's own exit code is kept for the caller, which otherwise only gets 10.
                 clientInstallerProperties.EngineInstallerExitCode = runEngineSetupResult.ExitCode;
                 Logger.Error("Engine Installer failed with return code {0}", runEngineSetupResult.ExitCode);
-                return 10;
+                return (int)InstallerCodes.ClientCodes.ENGINE_INSTALL_FAILED;
             }
-            return 0;
+            return (int)InstallerCodes.ClientCodes.SUCCESS;
         }
     }
 }

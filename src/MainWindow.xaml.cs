@@ -339,7 +339,7 @@ namespace BrilaLix.ClientInstaller
                 customMessageWindow.mTitleText.Text = LocaleStrings.GetLocalizedString("BEFORE_YOU_UPDATE_TEXT");
                 customMessageWindow.mBodyTextBlock.Text = LocaleStrings.GetLocalizedString("PRECAUTION_BEFORE_UPGRADE_TEXT");
                 customMessageWindow.AddButton(ButtonColors.Red, "CONTINUE_TEXT", this.UpdateBrilalixBtnhandler);
-                customMessageWindow.AddButton(ButtonColors.White, "CANCEL_TEXT", (obj, args) => { ApplicationShutdown(19); });
+                customMessageWindow.AddButton(ButtonColors.White, "CANCEL_TEXT", (obj, args) => { ApplicationShutdown((int)InstallerCodes.ClientCodes.CANCEL_BTN_WHILE_UPGRADE); });
                 customMessageWindow.mUrlTextBlock.Visibility = Visibility.Visible;
                 customMessageWindow.mUrlLink.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#047CD2"));
                 customMessageWindow.mUrlLink.Inlines.Add(LocaleStrings.GetLocalizedString("HOW_TO_TAKE_BACKUP_TEXT"));
@@ -988,7 +988,7 @@ namespace BrilaLix.ClientInstaller
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE:
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE_PRE_INSTALL:
                     string temp = string.Empty;
-                    using (RegistryKey preInsKey = Registry.CurrentUser.CreateSubKey("Software\\BrilaLix"))
+                    using (RegistryKey preInsKey = Registry.CurrentUser.CreateSubKey(Strings.RegistryBaseKey))
                     {
                         temp = LocaleStrings.GetLocalizedString("INSUFFICIENT_DISKSPACE");
                         // The disk-space details appear only when both the required size and the
@@ -1706,10 +1706,10 @@ namespace BrilaLix.ClientInstaller
                     Dictionary<string, string> kvPair = new Dictionary<string, string>
                     {
                         {"op", "osver"},
-                        {"oem", "bgp"},
+                        {"oem", Strings.OEM},
                         {"guid", mClientInstallerProperties.Guid},
                         {"engine_guid", mClientInstallerProperties.Guid},
-                        {"client_ver", "4.1.14.1460"},
+                        {"client_ver", Strings.CurrentVersion},
                         {"engine_ver", engineVersion},
                         {"campaign_md5", mClientInstallerProperties.CampaignMD5},
                         {"campaign_name", mClientInstallerProperties.Channel},
@@ -2028,7 +2028,7 @@ namespace BrilaLix.ClientInstaller
                 if (mClientInstallerProperties.EngineInstallerExitCode == (int)InstallerCodes.EngineCodes.RESTART_REQUIRED)
                 {
                     // This registry key is opened but never read inside the block.
-                    using (RegistryKey bsKey = Registry.CurrentUser.OpenSubKey("Software\\BrilaLix"))
+                    using (RegistryKey bsKey = Registry.CurrentUser.OpenSubKey(Strings.RegistryBaseKey))
                     {
                         ReportInstallFailure.ReportFailure(ConvertIntToEnum(retCode, true), mClientInstallerProperties);
                     }

@@ -71,7 +71,7 @@ namespace BrilaLix.ClientInstaller.Common
                 {"client_ver", Strings.CurrentVersion},
                 {"prev_client_ver", prevClientVersion},
                 {"prev_engine_ver", prevEngineVersion},
-                {"oem", "bgp"}
+                {"oem", Strings.OEM}
             };
             PostStats(cloudHost + uri, fields, isAsync);
         }

@@ -19,7 +19,7 @@ namespace BrilaLix.hyperDroid.ClientCommon
         public const string SupportEmail = "support@vendor.example";
         public const string TempFileCheckName = "BrilaLixTempFileCheck";
 
-        private const string OEM = "bgp";
+        public const string OEM = "bgp";
 
         /// <summary>
         /// Suffix of the engine key of an OEM build, e.g. "_bcgp_tw"; this build's OEM uses the
