@@ -63,14 +63,13 @@ namespace BrilaLix.ClientInstaller
             {
                 try
                 {
-                    string clientBackupDir = clientOldDir;
-                    if(Directory.Exists(clientBackupDir))
+                    if(Directory.Exists(clientOldDir))
                     {
                         //restore wallpaper image
-                        string wallpaperDirPath = Path.Combine(clientBackupDir, "Assets");
+                        string wallpaperDirPath = Path.Combine(clientOldDir, "Assets");
                         string wallpaperImagePath = Path.Combine(wallpaperDirPath, "backgroundImage");
                         string presentWallpaperImagePath = Path.Combine(cliendDeployDir, "Assets");
-                        string promoDirPath = Path.Combine(clientBackupDir, "Promo");
+                        string promoDirPath = Path.Combine(clientOldDir, "Promo");
                         string presentPromoDirPath = Path.Combine(cliendDeployDir, "Promo");
 
                         if (File.Exists(wallpaperImagePath) && 

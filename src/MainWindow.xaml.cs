@@ -501,7 +501,7 @@ namespace BrilaLix.ClientInstaller
                         mClientInstallerProperties.CampaignMD5;
                     // The campaign name lookup has a 5000 ms timeout. Any failure is logged and
                     // leaves Channel and CampaignJson unchanged.
-                    string response = Client.Get(strUrl, (Dictionary<string, string>)null, false, 5000, "Android");
+                    string response = Client.Get(strUrl, null, false, 5000, "Android");
                     IJSonReader jsonReader = new JSonReader();
                     IJSonObject jsonObject = jsonReader.ReadAsJSonObject(response);
                     Logger.Info("the json response for campaign {0} is {1}", mClientInstallerProperties.CampaignMD5, response);
@@ -628,10 +628,9 @@ namespace BrilaLix.ClientInstaller
             // DriveInfo takes the drive root from the full path. For example, "D:\\data" is
             // measured as drive D.
             DriveInfo driveInfo = new DriveInfo(mClientInstallerProperties.CommonAppDataDir);
-            long temp = (driveInfo.AvailableFreeSpace);
             // Integer division happens before the conversion to float, so fractions are dropped;
             // for example, 3,000,000,000 bytes give 2861 MB.
-            float AvailableSpaceInMB = temp / (1024 * 1024);
+            float AvailableSpaceInMB = driveInfo.AvailableFreeSpace / (1024 * 1024);
             // With less than 2048 MB free, the data directory falls back to CommonApplicationData.
             // The dependent paths set by MChooseFolderMouseDown are still built from the rejected
             // folder, because they are updated after this call returns.
@@ -987,10 +986,9 @@ namespace BrilaLix.ClientInstaller
                     break;
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE:
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE_PRE_INSTALL:
-                    string temp = string.Empty;
                     using (RegistryKey preInsKey = Registry.CurrentUser.CreateSubKey(Strings.RegistryBaseKey))
                     {
-                        temp = LocaleStrings.GetLocalizedString("INSUFFICIENT_DISKSPACE");
+                        mContent = LocaleStrings.GetLocalizedString("INSUFFICIENT_DISKSPACE");
                         // The disk-space details appear only when both the required size and the
                         // drive name were stored for a disk; the data disk value is in GB and the
                         // program-files value in MB.
@@ -998,17 +996,16 @@ namespace BrilaLix.ClientInstaller
                         string dataDiskName = (string)preInsKey.GetValue("DriveNamePD");
                         if (!string.IsNullOrEmpty(dataDiskSpaceReq) && !string.IsNullOrEmpty(dataDiskName))
                         {
-                            temp += " " + dataDiskSpaceReq + "GB in " + dataDiskName;
+                            mContent += " " + dataDiskSpaceReq + "GB in " + dataDiskName;
                         }
 
                         string egDiskSpaceReq = (string)preInsKey.GetValue("SpaceRequiredInGbPF", "");
                         string egDiskName = (string)preInsKey.GetValue("DriveNamePF", "");
                         if (!string.IsNullOrEmpty(egDiskSpaceReq) && !string.IsNullOrEmpty(egDiskName))
                         {
-                            temp += " " + egDiskSpaceReq + "MB in " + egDiskName;
+                            mContent += " " + egDiskSpaceReq + "MB in " + egDiskName;
                         }
                     }
-                    mContent = temp;
                     break;
                 case (int)InstallerCodes.ClientCodes.OS_SERVICEPACK_NOT_SUPPORTED:
                     mContent = LocaleStrings.GetLocalizedString("WINXP64_UNSUPPORTED");

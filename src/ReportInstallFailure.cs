@@ -32,16 +32,14 @@ namespace BrilaLix.ClientInstaller
             }
             #endregion
 
-            Dictionary<string, string> inputData = new Dictionary<string, string>();
-            inputData = GetUserData();
+            Dictionary<string, string> inputData = GetUserData();
 
             inputData.Add("install_status", "FAILED");
 
             //Conditions handled for new data switch
-            bool isNewData = false;
             // A null properties object leaves out the guid and install type fields entirely; only
             // the status and failure reason are sent.
-            isNewData = installerProperties != null && !installerProperties.IsUpgrade;
+            bool isNewData = installerProperties != null && !installerProperties.IsUpgrade;
             if (installerProperties != null)
             {
                 inputData.Add("guid", installerProperties.Guid);
@@ -108,14 +106,13 @@ namespace BrilaLix.ClientInstaller
             }
 
             if (email != "")
-                userData.Add("email", (string)email);
+                userData.Add("email", email);
 
             // Seconds since the Unix epoch, taken from UtcNow, so the value does not depend on the
             // local time zone.
             long time = DateTime.UtcNow.Ticks - new DateTime(1970, 1, 1).Ticks;
             time /= TimeSpan.TicksPerSecond;
-            string timeString = time.ToString();
-            userData.Add("user_time", timeString);
+            userData.Add("user_time", time.ToString());
 
             return userData;
         }

@@ -63,8 +63,7 @@ namespace BrilaLix.ClientInstaller.Common
 
         private void SetDefaultImage()
         {
-            string imageName = mImageName;
-            SetImage(imageName);
+            SetImage(mImageName);
         }
 
         /// <summary>
@@ -129,8 +128,7 @@ namespace BrilaLix.ClientInstaller.Common
         /// </summary>
         private string GetNormalImageName(string imageName)
         {
-            string result = imageName.Replace("_click", "").Replace("_hover", "").Replace("_disabled", "");
-            return result;
+            return imageName.Replace("_click", "").Replace("_hover", "").Replace("_disabled", "");
         }
         public CustomButtonImage()
         {
