@@ -243,10 +243,10 @@ namespace BrilaLix.ClientInstaller
             // IsUpgradeFromOldBs runs on every start because it fills sPreviousEngineVersion. Its
             // result is kept only when this is not a regular client upgrade, so the two flags are
             // never both set here.
-            bool temp = IsUpgradeFromOldBs();
+            bool isUpgradeFromOldBs = IsUpgradeFromOldBs();
             if (!mClientInstallerProperties.IsUpgrade)
             {
-                mClientInstallerProperties.IsUpgradeFromOldBs = temp;
+                mClientInstallerProperties.IsUpgradeFromOldBs = isUpgradeFromOldBs;
             }
             mClientInstallerProperties.EngineInstallDir = GetEngineInstallDir(opt);
             mClientInstallerProperties.IsFullInstall = ClientEngineInstallUtils.IsFullInstaller();

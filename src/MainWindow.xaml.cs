@@ -898,9 +898,9 @@ namespace BrilaLix.ClientInstaller
             // RequireRestartInstallFailCodes values; a client-only failure never offers it.
             List<InstallerCodes.RequireRestartInstallFailCodes> requireRestartInstallFailcodes = Enum.GetValues(typeof(InstallerCodes.RequireRestartInstallFailCodes)).Cast<InstallerCodes.RequireRestartInstallFailCodes>().ToList();
             bool showRestart = false;
-            foreach (InstallerCodes.RequireRestartInstallFailCodes requireRestartFunc in requireRestartInstallFailcodes)
+            foreach (InstallerCodes.RequireRestartInstallFailCodes requireRestartCode in requireRestartInstallFailcodes)
             {
-                if ((int)requireRestartFunc == mEngineInstallFailErrorCode)
+                if ((int)requireRestartCode == mEngineInstallFailErrorCode)
                 {
                     showRestart = true;
                     break;
@@ -956,39 +956,39 @@ namespace BrilaLix.ClientInstaller
         /// <summary>
         /// Shows an error message specific to the install fail code
         /// </summary>
-        /// <param name="mContent"></param>
-        /// <param name="mInstallFailCode"></param>
-        /// <param name="mShowRestart"></param>
+        /// <param name="content"></param>
+        /// <param name="installFailCode"></param>
+        /// <param name="showRestart"></param>
         /// <returns></returns>
-        private bool ShowErrorSpecificMessage(string mContent, int mInstallFailCode, bool mShowRestart)
+        private bool ShowErrorSpecificMessage(string content, int installFailCode, bool showRestart)
         {
             bool isUrlPresent = false;
             string UrlString = string.Empty;
-            switch (mInstallFailCode)
+            switch (installFailCode)
             {
                 case (int)InstallerCodes.ClientCodes.CLIENT_REGISTRY_BACKUP_FAILED:
                 case (int)InstallerCodes.ClientCodes.CLIENT_REGISTRY_CREATION_FAILED:
-                    mContent = LocaleStrings.GetLocalizedString("REGISTRY_CREATION_FAILED");
+                    content = LocaleStrings.GetLocalizedString("REGISTRY_CREATION_FAILED");
                     break;
                 case (int)InstallerCodes.ClientCodes.DRIVER_INSTALLATION_FAILED:
                 case (int)InstallerCodes.ClientCodes.DRIVER_MODIFICATION_FAILED:
-                    mContent = LocaleStrings.GetLocalizedString("DRIVER_FAILED_ERROR_TEXT");
+                    content = LocaleStrings.GetLocalizedString("DRIVER_FAILED_ERROR_TEXT");
                     break;
                 case (int)InstallerCodes.ClientCodes.SERVICE_INSTALLATION_FAILED:
                 case (int)InstallerCodes.ClientCodes.SERVICE_CREATION_FAILED:
-                    mContent = LocaleStrings.GetLocalizedString("SERVICE_FAILED_ERROR_TEXT");
+                    content = LocaleStrings.GetLocalizedString("SERVICE_FAILED_ERROR_TEXT");
                     break;
                 case (int)InstallerCodes.ClientCodes.DATA_BACKUP_FAILED:
-                    mContent = LocaleStrings.GetLocalizedString("RESTORE_DATA_ERROR_TEXT");
+                    content = LocaleStrings.GetLocalizedString("RESTORE_DATA_ERROR_TEXT");
                     break;
                 case (int)InstallerCodes.ClientCodes.FOLDER_BACKUP_FAILED:
-                    mContent = LocaleStrings.GetLocalizedString("FOLDER_BACKUP_ERROR_TEXT");
+                    content = LocaleStrings.GetLocalizedString("FOLDER_BACKUP_ERROR_TEXT");
                     break;
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE:
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE_PRE_INSTALL:
                     using (RegistryKey preInsKey = Registry.CurrentUser.CreateSubKey(Strings.RegistryBaseKey))
                     {
-                        mContent = LocaleStrings.GetLocalizedString("INSUFFICIENT_DISKSPACE");
+                        content = LocaleStrings.GetLocalizedString("INSUFFICIENT_DISKSPACE");
                         // The disk-space details appear only when both the required size and the
                         // drive name were stored for a disk; the data disk value is in GB and the
                         // program-files value in MB.
@@ -996,49 +996,49 @@ namespace BrilaLix.ClientInstaller
                         string dataDiskName = (string)preInsKey.GetValue("DriveNamePD");
                         if (!string.IsNullOrEmpty(dataDiskSpaceReq) && !string.IsNullOrEmpty(dataDiskName))
                         {
-                            mContent += " " + dataDiskSpaceReq + "GB in " + dataDiskName;
+                            content += " " + dataDiskSpaceReq + "GB in " + dataDiskName;
                         }
 
                         string egDiskSpaceReq = (string)preInsKey.GetValue("SpaceRequiredInGbPF", "");
                         string egDiskName = (string)preInsKey.GetValue("DriveNamePF", "");
                         if (!string.IsNullOrEmpty(egDiskSpaceReq) && !string.IsNullOrEmpty(egDiskName))
                         {
-                            mContent += " " + egDiskSpaceReq + "MB in " + egDiskName;
+                            content += " " + egDiskSpaceReq + "MB in " + egDiskName;
                         }
                     }
                     break;
                 case (int)InstallerCodes.ClientCodes.OS_SERVICEPACK_NOT_SUPPORTED:
-                    mContent = LocaleStrings.GetLocalizedString("WINXP64_UNSUPPORTED");
+                    content = LocaleStrings.GetLocalizedString("WINXP64_UNSUPPORTED");
                     break;
                 case (int)InstallerCodes.ClientCodes.OS_VERSION_XPSP3_NOT_SUPPORTED:
-                    mContent = LocaleStrings.GetLocalizedString("WINXPSP3_REQUIRED");
+                    content = LocaleStrings.GetLocalizedString("WINXPSP3_REQUIRED");
                     break;
                 case (int)InstallerCodes.ClientCodes.OS_VERSION_VISTASP2_NOT_SUPPORTED:
-                    mContent = LocaleStrings.GetLocalizedString("WINVISTASP2_REQUIRED");
+                    content = LocaleStrings.GetLocalizedString("WINVISTASP2_REQUIRED");
                     break;
                 case (int)InstallerCodes.ClientCodes.INSUFFICIENT_PHYSICAL_MEMORY_SIZE:
-                    mContent = LocaleStrings.GetLocalizedString("INSUFFICIENT_PHYSICALMEMORY");
+                    content = LocaleStrings.GetLocalizedString("INSUFFICIENT_PHYSICALMEMORY");
                     break;
                 case (int)InstallerCodes.ClientCodes.DOT_NET_4_NOT_INSTALLED:
-                    mContent = LocaleStrings.GetLocalizedString("DX_UNSUPPORTED") + " " + LocaleStrings.GetLocalizedString("CLICK_URL_DETAILS");
+                    content = LocaleStrings.GetLocalizedString("DX_UNSUPPORTED") + " " + LocaleStrings.GetLocalizedString("CLICK_URL_DETAILS");
                     isUrlPresent = true;
                     UrlString = GRAPHICS_NOT_SUPPORTED_SUPPORT_URL;
                     break;
                 case (int)InstallerCodes.ClientCodes.REGISTRY_PERMISSION_ISSUE:
-                    mContent = LocaleStrings.GetLocalizedString("REGISTRY_EDITING_DISABLED");
+                    content = LocaleStrings.GetLocalizedString("REGISTRY_EDITING_DISABLED");
                     break;
                 case (int)InstallerCodes.ClientCodes.DOT_NET_35_FULL_NOT_INSTALLED:
-                    mContent = LocaleStrings.GetLocalizedString("DOTNET35_FULLREQUIRED");
+                    content = LocaleStrings.GetLocalizedString("DOTNET35_FULLREQUIRED");
                     break;
                 case (int)InstallerCodes.ClientCodes.DOT_NET_45_NOT_INSTALLED:
-                    mContent = LocaleStrings.GetLocalizedString("DOTNET45_REQUIRED");
+                    content = LocaleStrings.GetLocalizedString("DOTNET45_REQUIRED");
                     break;
                 case (int)InstallerCodes.ClientCodes.TEMP_FOLDER_ACCESS_DENIED:
-                    mContent = LocaleStrings.GetLocalizedString("TEMP_FOLDER_PERMISSION");
-                    mContent = mContent + " " + Path.GetTempPath();
+                    content = LocaleStrings.GetLocalizedString("TEMP_FOLDER_PERMISSION");
+                    content = content + " " + Path.GetTempPath();
                     break;
                 case (int)InstallerCodes.ClientCodes.DX_CERT_ISSUE:
-                    mContent = LocaleStrings.GetLocalizedString("UPDATE_WINDOWS_OR_DRIVERS") + " " + LocaleStrings.GetLocalizedString("MORE_HELP_VISIT_URL");
+                    content = LocaleStrings.GetLocalizedString("UPDATE_WINDOWS_OR_DRIVERS") + " " + LocaleStrings.GetLocalizedString("MORE_HELP_VISIT_URL");
                     isUrlPresent = true;
                     UrlString = GRAPHICS_DRIVER_UPDATE;
                     break;
@@ -1048,20 +1048,20 @@ namespace BrilaLix.ClientInstaller
                         // Negative codes are read as engine codes and all other codes as client
                         // codes. A cast to an enum never throws, so a value with no name simply
                         // prints as its number.
-                        if (mInstallFailCode < 0)
+                        if (installFailCode < 0)
                         {
-                            InstallerCodes.EngineCodes enumValue = (InstallerCodes.EngineCodes)mInstallFailCode;
-                            mContent = mContent + " " + enumValue.ToString();
+                            InstallerCodes.EngineCodes enumValue = (InstallerCodes.EngineCodes)installFailCode;
+                            content = content + " " + enumValue.ToString();
                         }
                         else
                         {
-                            InstallerCodes.ClientCodes enumValue = (InstallerCodes.ClientCodes)mInstallFailCode;
-                            mContent = mContent + " " + enumValue.ToString();
+                            InstallerCodes.ClientCodes enumValue = (InstallerCodes.ClientCodes)installFailCode;
+                            content = content + " " + enumValue.ToString();
                         }
                     }
                     catch (Exception ex)
                     {
-                        Logger.Error("Couldn't get error string for {0} exitcode, Error: {1}", mInstallFailCode, ex.Message);
+                        Logger.Error("Couldn't get error string for {0} exitcode, Error: {1}", installFailCode, ex.Message);
                     }
                     break;
 
@@ -1070,17 +1070,17 @@ namespace BrilaLix.ClientInstaller
             Restart Machine text is not shown for disk space
             and graphics related errors
             */
-            if ((mInstallFailCode != (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE) &&
-                (mInstallFailCode != (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE_PRE_INSTALL) &&
-                (mInstallFailCode != (int)InstallerCodes.ClientCodes.DOT_NET_4_NOT_INSTALLED) &&
-                (mInstallFailCode != (int)InstallerCodes.ClientCodes.DX_CERT_ISSUE)
+            if ((installFailCode != (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE) &&
+                (installFailCode != (int)InstallerCodes.ClientCodes.INSUFFICIENT_DISK_SIZE_PRE_INSTALL) &&
+                (installFailCode != (int)InstallerCodes.ClientCodes.DOT_NET_4_NOT_INSTALLED) &&
+                (installFailCode != (int)InstallerCodes.ClientCodes.DX_CERT_ISSUE)
                )
             {
-                mContent = mContent + "\n" + LocaleStrings.GetLocalizedString("TRY_RESTARTING_MACHINE");
+                content = content + "\n" + LocaleStrings.GetLocalizedString("TRY_RESTARTING_MACHINE");
             }
             CustomMessageWindow customMessageWindow = new CustomMessageWindow();
 
-            if (mShowRestart)
+            if (showRestart)
             {
                 customMessageWindow.AddButton(ButtonColors.Blue, "RESTART_NOW_TEXT", RestartConfirmationAcceptedHandler);
                 customMessageWindow.AddButton(ButtonColors.White, "CANCEL_TEXT", null);
@@ -1097,7 +1097,7 @@ namespace BrilaLix.ClientInstaller
                 customMessageWindow.mUrlLink.RequestNavigate += InstallerURLNavigate;
             }
             customMessageWindow.mTitleText.Text = LocaleStrings.GetLocalizedString("INSTALLATION_ERROR_TEXT");
-            customMessageWindow.mBodyTextBlock.Text = mContent;
+            customMessageWindow.mBodyTextBlock.Text = content;
 
             customMessageWindow.Owner = this;
             customMessageWindow.ShowDialog();
@@ -1153,15 +1153,15 @@ namespace BrilaLix.ClientInstaller
             }
             // e.Argument is the install fail code that BwInstallProduct_RunWorkerCompleted passed
             // in when it started this worker.
-            int mInstallFailCode = (int)e.Argument;
-            int EngineRbReturnCode = clientRollBack.HandleRollBack(mInstallFailCode, mClientInstallerProperties);
+            int installFailCode = (int)e.Argument;
+            int EngineRbReturnCode = clientRollBack.HandleRollBack(installFailCode, mClientInstallerProperties);
 
             if (EngineRbReturnCode != (int)InstallerCodes.ClientCodes.SUCCESS)
             {
                 // Math.Abs turns a negative engine code into a positive one before the rollback
                 // failure bit is ORed in. For example, -5 becomes 5 | 256 = 261, so the reported
                 // code no longer matches its enum name.
-                mInstallFailCode = Math.Abs(mInstallFailCode) | MARK_ROLLBACK_FAILURE;
+                installFailCode = Math.Abs(installFailCode) | MARK_ROLLBACK_FAILURE;
                 // This field is written on the rollback worker thread and read in
                 // HandleRollBack_RunWorkerCompleted; that handler runs after DoWork ends, so it
                 // sees the final value.
@@ -1175,7 +1175,7 @@ namespace BrilaLix.ClientInstaller
                         ClientStrings.EmulatorInstallUri,
                         mClientInstallerProperties.CampaignMD5,
                         mClientInstallerProperties.Guid, mClientInstallerProperties.Channel,
-                        GetEnumStringFromIntErrorCode(mInstallFailCode),
+                        GetEnumStringFromIntErrorCode(installFailCode),
                         false,
                         App.sPreviousClientVersion,
                         App.sPreviousEngineVersion,
@@ -1189,7 +1189,7 @@ namespace BrilaLix.ClientInstaller
                         ClientStrings.EmulatorInstallUri,
                         mClientInstallerProperties.CampaignMD5,
                         mClientInstallerProperties.Guid, mClientInstallerProperties.Channel,
-                        GetEnumStringFromIntErrorCode(mInstallFailCode),
+                        GetEnumStringFromIntErrorCode(installFailCode),
                         false,
                         "",
                         "",
@@ -1276,7 +1276,7 @@ namespace BrilaLix.ClientInstaller
             cleanUpFiles.CleanUpInstallerFilesAndFolder(mClientInstallerProperties);
             // The completed handler uses this value both as the silent-mode exit code and as a
             // fallback error code when the engine installer reported zero.
-            e.Result = mInstallFailCode;
+            e.Result = installFailCode;
         }
 
         /// <summary>
@@ -1304,7 +1304,7 @@ namespace BrilaLix.ClientInstaller
             SendOsVerStats();
             mCurrentSectionMaxProgress = 10;
             mBackgroundWorker.ReportProgress(7, LocaleStrings.GetLocalizedString("PRE_INSTALL_CHECKS_TEXT"));
-            int dummyInt;
+            int stepResult;
             PreInstallChecks.PreInstallChecks preInstallChecks = new PreInstallChecks.PreInstallChecks(
                     mClientInstallerProperties.EngineInstallDir, mClientInstallerProperties.EngineDataDir, mClientInstallerProperties.IsUpgrade);
             // Pre-install failures are engine-style codes, so they are converted with isEngine set
@@ -1323,20 +1323,20 @@ namespace BrilaLix.ClientInstaller
             {
                 // On an upgrade, the registry is backed up before it is overwritten, so a failed
                 // backup stops the install before anything has changed.
-                dummyInt = createRegistry.CreateRegistryBackup();
-                if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+                stepResult = createRegistry.CreateRegistryBackup();
+                if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
                 {
-                    e.Result = dummyInt;
-                    ReportInstallFailure.ReportFailure(ConvertIntToEnum(dummyInt), 
+                    e.Result = stepResult;
+                    ReportInstallFailure.ReportFailure(ConvertIntToEnum(stepResult), 
                         mClientInstallerProperties);
                     return;
                 }
             }
-            dummyInt = createRegistry.CreateRegistry(mClientInstallerProperties);
-            if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+            stepResult = createRegistry.CreateRegistry(mClientInstallerProperties);
+            if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
             {
-                e.Result = dummyInt;
-                ReportInstallFailure.ReportFailure(ConvertIntToEnum(dummyInt), 
+                e.Result = stepResult;
+                ReportInstallFailure.ReportFailure(ConvertIntToEnum(stepResult), 
                     mClientInstallerProperties);
                 return;
             }
@@ -1351,11 +1351,11 @@ namespace BrilaLix.ClientInstaller
             {
                 ExtractedClientFolderPath = Path.Combine(
                     mClientInstallerProperties.BrilaLixSetupFolderPath, "Client");
-                dummyInt = deployClientFiles.ExtractClientFiles(mClientInstallerProperties);
-                if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+                stepResult = deployClientFiles.ExtractClientFiles(mClientInstallerProperties);
+                if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
                 {
-                    e.Result = dummyInt;
-                    ReportInstallFailure.ReportFailure(ConvertIntToEnum(dummyInt), mClientInstallerProperties);
+                    e.Result = stepResult;
+                    ReportInstallFailure.ReportFailure(ConvertIntToEnum(stepResult), mClientInstallerProperties);
                     return;
                 }
             }
@@ -1365,12 +1365,12 @@ namespace BrilaLix.ClientInstaller
             }
             mCurrentSectionMaxProgress = 35;
             mBackgroundWorker.ReportProgress(30, LocaleStrings.GetLocalizedString("COPYING_BRILALIX_FILES_TEXT"));
-            dummyInt = deployClientFiles.DeployFiles(mClientInstallerProperties, 
+            stepResult = deployClientFiles.DeployFiles(mClientInstallerProperties, 
                     ExtractedClientFolderPath);
-            if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+            if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
             {
-                e.Result = dummyInt;
-                ReportInstallFailure.ReportFailure(ConvertIntToEnum(dummyInt), mClientInstallerProperties);
+                e.Result = stepResult;
+                ReportInstallFailure.ReportFailure(ConvertIntToEnum(stepResult), mClientInstallerProperties);
                 return;
             }
 
@@ -1417,8 +1417,8 @@ namespace BrilaLix.ClientInstaller
                 {
                     ExtractedEngineFolderPath = Path.Combine(mClientInstallerProperties.BrilaLixSetupFolderPath, 
                         "Engine");
-                    dummyInt = engineInstall.ExtractEngine(mClientInstallerProperties);
-                    if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+                    stepResult = engineInstall.ExtractEngine(mClientInstallerProperties);
+                    if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
                     {
                         if (mClientInstallerProperties.IsUpgrade)
                         {
@@ -1429,7 +1429,7 @@ namespace BrilaLix.ClientInstaller
                                     mClientInstallerProperties.CampaignMD5,
                                     mClientInstallerProperties.Guid,
                                     mClientInstallerProperties.Channel,
-                                    GetEnumStringFromIntErrorCode(dummyInt),
+                                    GetEnumStringFromIntErrorCode(stepResult),
                                     true,
                                     App.sPreviousClientVersion,
                                     App.sPreviousEngineVersion,
@@ -1444,14 +1444,14 @@ namespace BrilaLix.ClientInstaller
                                     mClientInstallerProperties.CampaignMD5,
                                     mClientInstallerProperties.Guid,
                                     mClientInstallerProperties.Channel,
-                                    GetEnumStringFromIntErrorCode(dummyInt),
+                                    GetEnumStringFromIntErrorCode(stepResult),
                                     true,
                                     "",
                                     "",
                                     mClientInstallerProperties.CloudHost);
                         }
-                        e.Result = dummyInt;
-                        ReportInstallFailure.ReportFailure(ConvertIntToEnum(dummyInt), mClientInstallerProperties);
+                        e.Result = stepResult;
+                        ReportInstallFailure.ReportFailure(ConvertIntToEnum(stepResult), mClientInstallerProperties);
                         return;
                     }
                 }
@@ -1461,8 +1461,8 @@ namespace BrilaLix.ClientInstaller
                 }
                 mCurrentSectionMaxProgress = 90;
                 mBackgroundWorker.ReportProgress(70, LocaleStrings.GetLocalizedString("INSTALLING_ENGINE_TEXT"));
-                dummyInt = engineInstall.RunEngineInstaller(mClientInstallerProperties, ExtractedEngineFolderPath);
-                if (dummyInt != (int)InstallerCodes.ClientCodes.SUCCESS)
+                stepResult = engineInstall.RunEngineInstaller(mClientInstallerProperties, ExtractedEngineFolderPath);
+                if (stepResult != (int)InstallerCodes.ClientCodes.SUCCESS)
                 {
                     if (mClientInstallerProperties.IsUpgrade)
                     {
@@ -1473,7 +1473,7 @@ namespace BrilaLix.ClientInstaller
                                 mClientInstallerProperties.CampaignMD5,
                                 mClientInstallerProperties.Guid,
                                 mClientInstallerProperties.Channel,
-                                GetEnumStringFromIntErrorCode(dummyInt),
+                                GetEnumStringFromIntErrorCode(stepResult),
                                 true,
                                 App.sPreviousClientVersion,
                                 App.sPreviousEngineVersion,
@@ -1488,17 +1488,17 @@ namespace BrilaLix.ClientInstaller
                                 mClientInstallerProperties.CampaignMD5,
                                 mClientInstallerProperties.Guid,
                                 mClientInstallerProperties.Channel,
-                                GetEnumStringFromIntErrorCode(dummyInt),
+                                GetEnumStringFromIntErrorCode(stepResult),
                                 true,
                                 "",
                                 "",
                                 mClientInstallerProperties.CloudHost);
                     }
-                    e.Result = dummyInt;
+                    e.Result = stepResult;
                     // A failed engine run is reported through SendEngineInstallFailReport, which
                     // combines this code with EngineInstallerExitCode instead of reporting a
                     // single code.
-                    SendEngineInstallFailReport(dummyInt);
+                    SendEngineInstallFailReport(stepResult);
                     return;
                 }
 

@@ -95,10 +95,10 @@ namespace BrilaLix.ClientInstaller
             string regPath = @"Software\BrilaLix\Agent\Cloud";
             try
             {
-                using (RegistryKey mBGPKey = Registry.LocalMachine.OpenSubKey(regPath))
+                using (RegistryKey cloudKey = Registry.LocalMachine.OpenSubKey(regPath))
                 {
-                    if (mBGPKey != null)
-                        email = (string)mBGPKey.GetValue("Email", "");
+                    if (cloudKey != null)
+                        email = (string)cloudKey.GetValue("Email", "");
                 }
             }
             catch

@@ -116,10 +116,10 @@ namespace BrilaLix.ClientInstaller.Common
             {
                 // A missing variant falls back to the cached base image. The base name must
                 // already be in the cache, or the indexer throws.
-                string normalImageNam = GetNormalImageName(imageName);
-                BitmapImage NormalImage = dictAssets[normalImageNam];
-                dictAssets.Add(imageName, NormalImage);
-                Source = NormalImage;
+                string normalImageName = GetNormalImageName(imageName);
+                BitmapImage normalImage = dictAssets[normalImageName];
+                dictAssets.Add(imageName, normalImage);
+                Source = normalImage;
             }
         }
 

@@ -93,14 +93,14 @@ namespace BrilaLix.ClientInstaller.PreInstallChecks
             Logger.Info("Checking for dotnet 4 full installation");
             // Reads the same v4\Full key as the 4.5 check but tests only Install=1, so a 4.5
             // install also passes here.
-            RegistryKey dotNet45SubKey = dotnetNDPKey.OpenSubKey("v4\\Full");
-            if (dotNet45SubKey == null)
+            RegistryKey dotNet4SubKey = dotnetNDPKey.OpenSubKey("v4\\Full");
+            if (dotNet4SubKey == null)
             {
                 Logger.Error("Machine does not have dot net 4 full installed");
                 return mSuccessor != null ? mSuccessor.CheckDotnetSetup(dotnetNDPKey) : false;
             }
-            int install = (int)dotNet45SubKey.GetValue("Install");
-            dotNet45SubKey.Close();
+            int install = (int)dotNet4SubKey.GetValue("Install");
+            dotNet4SubKey.Close();
             // check if the dot net install key value is set 1
             if (install != 1)
             {

@@ -48,9 +48,9 @@ namespace BrilaLix.ClientInstaller.RollBack
                 RegistryKey eKey = Registry.LocalMachine.OpenSubKey(@"Software\\BrilaLix");
                 if (eKey != null)
                 {
-                    String engineInstallThemeDir = (String)eKey.GetValue("InstallDir", "");
+                    String engineInstallDir = (String)eKey.GetValue("InstallDir", "");
 
-                    string eUninstallerPath = Path.Combine(engineInstallThemeDir, "HD-DeployTool_Uninstaller.exe");
+                    string eUninstallerPath = Path.Combine(engineInstallDir, "HD-DeployTool_Uninstaller.exe");
 
                     Process eUninstallerProcess = new Process();
                     eUninstallerProcess.StartInfo.FileName = eUninstallerPath;
