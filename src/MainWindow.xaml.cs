@@ -572,7 +572,7 @@ namespace BrilaLix.ClientInstaller
                 System.Windows.Forms.DialogResult result = dialog.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    string strippedResultPath = dialog.SelectedPath.ToString();
+                    string strippedResultPath = dialog.SelectedPath;
                     // The check is made on "<selected>\\<DataDirFolder>", while the saved
                     // CommonAppDataDir is the selected folder itself. Data goes under
                     // DataDirFolder, so only that subfolder has to be empty or absent.
@@ -597,7 +597,7 @@ namespace BrilaLix.ClientInstaller
                         return;
                     }
 
-                    mClientInstallerProperties.CommonAppDataDir = dialog.SelectedPath.ToString();
+                    mClientInstallerProperties.CommonAppDataDir = dialog.SelectedPath;
                     CheckDiskSpaceAndUpdateLabel();
                     mInstallChooseFolderUserControl.mBrilalixDataLocation.Text = mClientInstallerProperties.CommonAppDataDir;
 
@@ -874,7 +874,7 @@ namespace BrilaLix.ClientInstaller
             if (mClientInstallerProperties.IsRunInSilentMode)
             {
                 Logger.Info("Exiting application");
-                App.ExitApplication(Convert.ToInt32(e.Result.ToString()));
+                App.ExitApplication((int)e.Result);
             }
 
             //Show the closeButton
