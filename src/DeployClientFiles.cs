@@ -47,7 +47,7 @@ namespace BrilaLix.ClientInstaller
             if (clientInstallerProperties.IsUpgrade && Directory.Exists(cliendDeployDir))
             {
                 Logger.Info("Client Dir exists");
-                if (!ClientEngineInstallUtils.MoveDirectory(cliendDeployDir, cliendDeployDir + ".old"))
+                if (!ClientEngineInstallUtils.MoveDirectory(cliendDeployDir, clientOldDir))
                 {
                     return (int)InstallerCodes.ClientCodes.CLIENT_BACKUP_FAILED;
                 }
